@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+using Newtonsoft.Json;
+
+namespace WeltaRa.Zeta.Data
+{
+    public class MicroService : IMicroService
+    {
+        private readonly HttpClient _client;
+
+        public MicroService()
+        {
+            _client = new HttpClient();
+        }
+
+        public async Task<string> MergeFile(List<string> lsFiles)
+        {
+            var uri = new Uri(string.Format("http://www.docs-service.example/Micro/MergePdf?files={0}", string.Join(";", lsFiles)));
+            var results = await GetApiResult<string>(uri).ConfigureAwait(false);
+            return results;
+        }
+
+        public async Task<string> InsertPurchase(string platform = "", string deviceId = "", string model = "", string version = "", string appName = "", string appVersion = "", string item = "", bool status = false)
+        {
+            var uri = new Uri(string.Format("http://www.docs-service.example/Micro/InsertPurchase?platform={0}&deviceId={1}&model={2}&version={3}&appName={4}&appVersion={5}&item={6}&status={7}", platform, deviceId, model, version, appName, appVersion, item, status));
+            var results = await GetApiResult<string>(uri).ConfigureAwait(false);
+            return results;
+        }
+
+        private async Task<T> GetApiResult<T>(Uri uri)
+        {
+            var sw = Stopwatch.StartNew();
+
+            var result = default(T);
+
+            try
+            {
+                var response = await _client.GetAsync(uri).ConfigureAwait(false);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    var tmsg = sw.ElapsedMilliseconds;
+                    sw.Restart();
+                    var resString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var tread = sw.ElapsedMilliseconds;
+                    sw.Restart();
+                    result = JsonConvert.DeserializeObject<T>(resString);
+                    var tdes = sw.ElapsedMilliseconds;
+                }
+            }
+            catch (Exception ex)
+            {
+                // ignored
+            }
+
+            return result;
+        }
+    }
+}
