@@ -19,14 +19,14 @@ namespace WeltaRa.Zeta.Data
 
         public async Task<string> MergeFile(List<string> lsFiles)
         {
-            var uri = new Uri(string.Format("http://www.docs-service.example/Micro/MergePdf?files={0}", string.Join(";", lsFiles)));
+            var uri = new Uri(string.Format(Constants.ServiceUrl.MergeFileUrl, string.Join(";", lsFiles)));
             var results = await GetApiResult<string>(uri).ConfigureAwait(false);
             return results;
         }
 
         public async Task<string> InsertPurchase(string platform = "", string deviceId = "", string model = "", string version = "", string appName = "", string appVersion = "", string item = "", bool status = false)
         {
-            var uri = new Uri(string.Format("http://www.docs-service.example/Micro/InsertPurchase?platform={0}&deviceId={1}&model={2}&version={3}&appName={4}&appVersion={5}&item={6}&status={7}", platform, deviceId, model, version, appName, appVersion, item, status));
+            var uri = new Uri(string.Format(Constants.ServiceUrl.InsertPurchaseUrl, platform, deviceId, model, version, appName, appVersion, item, status));
             var results = await GetApiResult<string>(uri).ConfigureAwait(false);
             return results;
         }

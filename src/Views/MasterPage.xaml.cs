@@ -40,7 +40,7 @@ namespace WeltaRa.Zeta.Views
 				// The new Detail page is set after a half-second delay, and returning false makes
 				// the timer fire only once.
 				Device.StartTimer (TimeSpan.FromSeconds (0.5), () => {
-					((MasterDetailPage)Parent).Detail = new NavigationPage (new StartPage ());
+					((MasterDetailPage)Parent).Detail = new NavigationPage (new StartPage ()) { BindingContext = new MainViewModel () };
 					return false;
 				});
 				break;

@@ -408,7 +408,7 @@ namespace WeltaRa.Zeta.Views
 	            };
 
 	            var device = DependencyService.Get<IDevice>();
-                var uploadUrl = $"https://www.merge-service.example/Micro/UploadFile?platform={Plugin.DeviceInfo.CrossDeviceInfo.Current.Platform}&deviceId={Plugin.DeviceInfo.CrossDeviceInfo.Current.Id}&model={Plugin.DeviceInfo.CrossDeviceInfo.Current.Model}&version={Plugin.DeviceInfo.CrossDeviceInfo.Current.Version}&appName={device.PackageName}&appVersion={device.VersionCode}&isPurchased={Settings.IsUnlimited}";
+                var uploadUrl = string.Format(Constants.ServiceUrl.UploadFileUrl, Plugin.DeviceInfo.CrossDeviceInfo.Current.Platform, Plugin.DeviceInfo.CrossDeviceInfo.Current.Id, Plugin.DeviceInfo.CrossDeviceInfo.Current.Model, Plugin.DeviceInfo.CrossDeviceInfo.Current.Version, device.PackageName, device.VersionCode, Settings.IsUnlimited);
                 await webClient.UploadFile(new [] { fileItem.Input[index].FilePath }, uploadUrl);
             }
             catch (Exception exception)
@@ -511,7 +511,7 @@ namespace WeltaRa.Zeta.Views
                         RefreshListView(element, fileItem);
 		            }
 	            };
-	            await webClient.DownloadFile($"https://www.merge-service.example/Micro/DownloadFile?fileName={convertedFileName}");
+	            await webClient.DownloadFile(string.Format(Constants.ServiceUrl.DownloadFileUrl, convertedFileName));
             }
             catch (Exception exception)
             {

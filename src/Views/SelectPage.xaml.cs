@@ -61,7 +61,7 @@ namespace WeltaRa.Zeta.Views
             {
                 if (!CanPerformConvert())
                 {
-                    await PopupNavigation.PushAsync(new ConfirmPurchase());
+                    await PopupNavigation.PushAsync(new ConfirmPurchase() { BindingContext = ViewModel });
                     return;
                 }
 
@@ -176,7 +176,7 @@ namespace WeltaRa.Zeta.Views
 
 
             // The MIME filter is not relied on by itself; the file extension is checked as well.
-            if (!Path.GetExtension(file.FilePath).IsPdf())
+            if (!FileExtensions.IsPdf(Path.GetExtension(file.FilePath)))
             {
                 "You must select a PDF (.pdf) file".ToToast(ToastNotificationType.Info);
                 return;
