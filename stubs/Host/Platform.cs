@@ -70,7 +70,7 @@ namespace Host
             var end = DateTime.UtcNow.AddSeconds(5);
             while (DateTime.UtcNow < end)
             {
-                if (queue.TryTake(out var work, 200))
+                if (queue.TryTake(out var work, 600))
                     Run(work);
                 else if (timers == 0)
                     return;
