@@ -45,8 +45,7 @@ namespace WeltaRa.Zeta.Tests
             HttpClient.DefaultProxy = new WebProxy(Service.Value);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
             Directory.CreateDirectory(DataFolder);
-            while (PopupNavigation.PopupStack.Count > 0)
-                PopupNavigation.PopAsync();
+            CloseAllPopups();
             CrossInAppBilling.ResetStore();
             IAPHelper.PurchasedProducts = new List<InAppBillingPurchase>();
             IAPHelper.RemoveAds = new InAppBillingProduct();
@@ -59,6 +58,19 @@ namespace WeltaRa.Zeta.Tests
         {
             CrossFilePicker.AskPath = null;
             Directory.Delete(DataFolder, true);
+        }
+
+        static void CloseAllPopups()
+        {
+            while (PopupNavigation.PopupStack.Count > 0)
+                PopupNavigation.PopAsync();
+        }
+
+        /// <summary>Starts the app again, as after the phone ended it: no popup is left open.</summary>
+        protected static Phone Restart()
+        {
+            CloseAllPopups();
+            return new Phone();
         }
 
         protected static string[] Printed()
