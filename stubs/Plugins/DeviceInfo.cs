@@ -38,24 +38,7 @@ namespace Plugin.DeviceInfo
 
         public Platform Platform => Platform.Android;
 
-        public string Id
-        {
-            get
-            {
-                try
-                {
-                    if (File.Exists(MachineIdFile))
-                    {
-                        var id = File.ReadAllText(MachineIdFile).Trim();
-                        if (id.Length > 0)
-                            return id;
-                    }
-                }
-                catch (IOException) { }
-                catch (UnauthorizedAccessException) { }
-                return Environment.MachineName;
-            }
-        }
+        public string Id => File.Exists(MachineIdFile) ? File.ReadAllText(MachineIdFile).Trim() : Environment.MachineName;
 
         public string Model => Environment.MachineName;
 

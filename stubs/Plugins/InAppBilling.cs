@@ -64,111 +64,53 @@ namespace Plugin.InAppBilling
         }
 
         /// <summary>Tests only: forget all purchases and answer unpaid again.</summary>
-        internal static void ResetStore() => store.Reset();
+        internal static void ResetStore()
+        {
+            store.Purchases.Clear();
+            store.AnswersPaid = false;
+        }
     }
 
     internal sealed class StoreStandIn : IInAppBilling
     {
-        sealed class Product
+        static readonly InAppBillingProduct[] Catalog =
         {
-            public string Id, Name, Description, Price;
-            public ItemType Type;
-        }
-
-        static readonly Product[] Catalog =
-        {
-            new Product { Id = "removeads", Name = "Remove Ads", Description = "Remove the ads from the app",
-                          Price = "$0.99", Type = ItemType.InAppPurchase },
-            new Product { Id = "unlimited", Name = "Unlimited Conversion", Description = "Merge without waiting between merges",
-                          Price = "$1.99", Type = ItemType.InAppPurchase },
+            new InAppBillingProduct { ProductId = "removeads", Name = "Remove Ads", Description = "Remove the ads from the app", LocalizedPrice = "$0.99" },
+            new InAppBillingProduct { ProductId = "unlimited", Name = "Unlimited Conversion", Description = "Merge without waiting between merges", LocalizedPrice = "$1.99" },
         };
 
-        readonly object gate = new object();
-        readonly List<(InAppBillingPurchase Purchase, ItemType Type)> purchases = new List<(InAppBillingPurchase, ItemType)>();
-        volatile bool answersPaid;
-
-        internal bool AnswersPaid
-        {
-            get => answersPaid;
-            set => answersPaid = value;
-        }
-
-        internal void Reset()
-        {
-            lock (gate) purchases.Clear();
-            answersPaid = false;
-        }
+        internal readonly List<InAppBillingPurchase> Purchases = new List<InAppBillingPurchase>();
+        internal bool AnswersPaid;
 
         public Task<bool> ConnectAsync() => Task.FromResult(true);
 
         public Task DisconnectAsync() => Task.CompletedTask;
 
-        public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
-        {
-            var found = (productIds ?? new string[0])
-                .Select(id => Catalog.FirstOrDefault(p => p.Id == id && p.Type == itemType))
-                .Where(p => p != null)
-                .Distinct()
-                .Select(p => new InAppBillingProduct
-                {
-                    ProductId = p.Id,
-                    Name = p.Name,
-                    Description = p.Description,
-                    LocalizedPrice = p.Price
-                })
-                .ToList();
-            return Task.FromResult<IEnumerable<InAppBillingProduct>>(found);
-        }
+        public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds) =>
+            Task.FromResult<IEnumerable<InAppBillingProduct>>(Catalog.Where(p => itemType == ItemType.InAppPurchase && productIds.Contains(p.ProductId)).ToList());
 
-        public async Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType, IInAppBillingVerifyPurchase verifyPurchase = null)
-        {
-            List<InAppBillingPurchase> owned;
-            lock (gate)
-                owned = purchases.Where(p => p.Type == itemType).Select(p => Copy(p.Purchase)).ToList();
-
-            if (verifyPurchase == null)
-                return owned;
-
-            // As the phone's plugin does, purchases that fail verification are left out.
-            var verified = new List<InAppBillingPurchase>();
-            foreach (var purchase in owned)
-                if (await Verify(verifyPurchase, purchase))
-                    verified.Add(purchase);
-            return verified;
-        }
+        public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType, IInAppBillingVerifyPurchase verifyPurchase = null) =>
+            Task.FromResult<IEnumerable<InAppBillingPurchase>>(Purchases.ToList());
 
         public async Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload, IInAppBillingVerifyPurchase verifyPurchase = null)
         {
-            var product = Catalog.FirstOrDefault(p => p.Id == productId && p.Type == itemType);
-            if (product == null || !answersPaid)
+            if (!AnswersPaid || Catalog.All(p => p.ProductId != productId))
                 return null;
 
             var purchase = new InAppBillingPurchase
             {
                 Id = Guid.NewGuid().ToString(),
-                ProductId = product.Id,
+                ProductId = productId,
                 Payload = payload,
                 TransactionDateUtc = DateTime.UtcNow
             };
 
-            if (verifyPurchase != null && !await Verify(verifyPurchase, purchase))
+            // The stand-in store does not sign: the signed data is the purchase record, the signature empty.
+            if (verifyPurchase != null && !await verifyPurchase.VerifyPurchase(JsonConvert.SerializeObject(purchase), string.Empty, productId, purchase.Id))
                 return null;
 
-            lock (gate)
-                purchases.Add((purchase, itemType));
-            return Copy(purchase);
+            Purchases.Add(purchase);
+            return purchase;
         }
-
-        // The stand-in store does not sign: the signed data is the purchase record, the signature empty.
-        static Task<bool> Verify(IInAppBillingVerifyPurchase verifier, InAppBillingPurchase purchase) =>
-            verifier.VerifyPurchase(JsonConvert.SerializeObject(purchase), string.Empty, purchase.ProductId, purchase.Id);
-
-        static InAppBillingPurchase Copy(InAppBillingPurchase p) => new InAppBillingPurchase
-        {
-            Id = p.Id,
-            ProductId = p.ProductId,
-            Payload = p.Payload,
-            TransactionDateUtc = p.TransactionDateUtc
-        };
     }
 }

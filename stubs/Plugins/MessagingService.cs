@@ -7,47 +7,27 @@ namespace FormsToolkit
 {
     public sealed class MessagingService
     {
-        static readonly MessagingService current = new MessagingService();
-
-        readonly object gate = new object();
         readonly Dictionary<string, List<Action<MessagingService>>> subscriptions =
             new Dictionary<string, List<Action<MessagingService>>>();
 
         MessagingService() { }
 
-        public static MessagingService Current => current;
+        public static MessagingService Current { get; } = new MessagingService();
 
         public void Subscribe(string message, Action<MessagingService> callback)
         {
-            if (message == null) throw new ArgumentNullException(nameof(message));
-            if (callback == null) throw new ArgumentNullException(nameof(callback));
-            lock (gate)
-            {
-                if (!subscriptions.TryGetValue(message, out var callbacks))
-                    subscriptions[message] = callbacks = new List<Action<MessagingService>>();
-                callbacks.Add(callback);
-            }
+            if (!subscriptions.TryGetValue(message, out var callbacks))
+                subscriptions[message] = callbacks = new List<Action<MessagingService>>();
+            callbacks.Add(callback);
         }
 
-        public void Unsubscribe(string message)
-        {
-            if (message == null) throw new ArgumentNullException(nameof(message));
-            lock (gate)
-                subscriptions.Remove(message);
-        }
+        public void Unsubscribe(string message) => subscriptions.Remove(message);
 
         public void SendMessage(string message)
         {
-            if (message == null) throw new ArgumentNullException(nameof(message));
-            Action<MessagingService>[] callbacks;
-            lock (gate)
-            {
-                if (!subscriptions.TryGetValue(message, out var list))
-                    return;
-                callbacks = list.ToArray();
-            }
-            foreach (var callback in callbacks)
-                callback(this);
+            if (subscriptions.TryGetValue(message, out var callbacks))
+                foreach (var callback in callbacks.ToArray())
+                    callback(this);
         }
     }
 }

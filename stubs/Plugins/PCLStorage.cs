@@ -84,19 +84,6 @@ namespace PCLStorage
             try { work(); return Task.CompletedTask; }
             catch (Exception e) { return Task.FromException(e); }
         }
-
-        // "x.ext" when free, else "x (2).ext", "x (3).ext", … in the same directory.
-        internal static IEnumerable<string> Candidates(string fullPath)
-        {
-            yield return fullPath;
-            var dir = System.IO.Path.GetDirectoryName(fullPath);
-            var stem = System.IO.Path.GetFileNameWithoutExtension(fullPath);
-            var ext = System.IO.Path.GetExtension(fullPath);
-            for (var n = 2; ; n++)
-                yield return System.IO.Path.Combine(dir, $"{stem} ({n}){ext}");
-        }
-
-        internal static bool Taken(string path) => File.Exists(path) || Directory.Exists(path);
     }
 
     internal sealed class DiskFileSystem : IFileSystem
@@ -111,66 +98,35 @@ namespace PCLStorage
             }
         }
 
-        public Task<IFile> GetFileFromPathAsync(string path) => Done.Run<IFile>(() =>
-        {
-            if (path == null) throw new ArgumentNullException(nameof(path));
-            var full = System.IO.Path.GetFullPath(path);
-            return File.Exists(full) ? new DiskFile(full) : null;
-        });
+        public Task<IFile> GetFileFromPathAsync(string path) =>
+            Task.FromResult<IFile>(File.Exists(path) ? new DiskFile(path) : null);
     }
 
     internal sealed class DiskFolder : IFolder
     {
-        internal DiskFolder(string path)
-        {
-            Path = System.IO.Path.GetFullPath(path);
-            Name = System.IO.Path.GetFileName(Path.TrimEnd(System.IO.Path.DirectorySeparatorChar));
-        }
+        internal DiskFolder(string path) => Path = path;
 
-        public string Name { get; }
+        public string Name => System.IO.Path.GetFileName(Path);
         public string Path { get; }
 
         // Names may be full paths; Path.Combine then keeps the full path.
-        string Resolve(string name)
-        {
-            if (name == null) throw new ArgumentNullException(nameof(name));
-            return System.IO.Path.GetFullPath(System.IO.Path.Combine(Path, name));
-        }
+        string Resolve(string name) => System.IO.Path.Combine(Path, name);
 
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option) => Done.Run<IFile>(() =>
         {
             var target = Resolve(desiredName);
-            Directory.CreateDirectory(Path);
-            switch (option)
+            if (option == CreationCollisionOption.GenerateUniqueName)
             {
-                case CreationCollisionOption.ReplaceExisting:
-                    new FileStream(target, FileMode.Create, System.IO.FileAccess.Write).Dispose();
-                    return new DiskFile(target);
-                case CreationCollisionOption.FailIfExists:
-                    new FileStream(target, FileMode.CreateNew, System.IO.FileAccess.Write).Dispose();
-                    return new DiskFile(target);
-                case CreationCollisionOption.OpenIfExists:
-                    new FileStream(target, FileMode.OpenOrCreate, System.IO.FileAccess.Write).Dispose();
-                    return new DiskFile(target);
-                case CreationCollisionOption.GenerateUniqueName:
-                    foreach (var candidate in Done.Candidates(target))
-                    {
-                        if (Done.Taken(candidate))
-                            continue;
-                        try
-                        {
-                            new FileStream(candidate, FileMode.CreateNew, System.IO.FileAccess.Write).Dispose();
-                            return new DiskFile(candidate);
-                        }
-                        catch (IOException) when (Done.Taken(candidate))
-                        {
-                            // Someone else took the name just now: try the next one.
-                        }
-                    }
-                    throw new InvalidOperationException("unreachable");
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(option));
+                // "x.ext" when free, else "x (2).ext", "x (3).ext", ...
+                var stem = System.IO.Path.GetFileNameWithoutExtension(desiredName);
+                var extension = System.IO.Path.GetExtension(desiredName);
+                for (var n = 2; File.Exists(target); n++)
+                    target = Resolve($"{stem} ({n}){extension}");
             }
+            else if (option != CreationCollisionOption.ReplaceExisting)
+                throw new NotSupportedException(option.ToString());
+            File.WriteAllBytes(target, new byte[0]);
+            return new DiskFile(target);
         });
 
         public Task<IFile> GetFileAsync(string name) => Done.Run<IFile>(() =>
@@ -181,95 +137,37 @@ namespace PCLStorage
             return new DiskFile(path);
         });
 
-        public Task<IList<IFile>> GetFilesAsync() => Done.Run<IList<IFile>>(() =>
-        {
-            if (!Directory.Exists(Path))
-                return new List<IFile>();
-            return Directory.GetFiles(Path)
-                .OrderBy(p => p, StringComparer.Ordinal)
-                .Select(p => (IFile)new DiskFile(p))
-                .ToList();
-        });
+        public Task<IList<IFile>> GetFilesAsync() =>
+            Task.FromResult<IList<IFile>>(Directory.GetFiles(Path).Select(p => (IFile)new DiskFile(p)).ToList());
 
-        public Task<ExistenceCheckResult> CheckExistsAsync(string name) => Done.Run(() =>
+        public Task<ExistenceCheckResult> CheckExistsAsync(string name)
         {
             var path = Resolve(name);
-            if (File.Exists(path)) return ExistenceCheckResult.FileExists;
-            if (Directory.Exists(path)) return ExistenceCheckResult.FolderExists;
-            return ExistenceCheckResult.NotFound;
-        });
+            return Task.FromResult(File.Exists(path) ? ExistenceCheckResult.FileExists
+                : Directory.Exists(path) ? ExistenceCheckResult.FolderExists : ExistenceCheckResult.NotFound);
+        }
     }
 
     internal sealed class DiskFile : IFile
     {
-        internal DiskFile(string path) => Path = System.IO.Path.GetFullPath(path);
+        internal DiskFile(string path) => Path = path;
 
         public string Name => System.IO.Path.GetFileName(Path);
         public string Path { get; private set; }
 
         public Task<Stream> OpenAsync(FileAccess fileAccess) => Done.Run<Stream>(() =>
-        {
-            switch (fileAccess)
-            {
-                case FileAccess.Read:
-                    return new FileStream(Path, FileMode.Open, System.IO.FileAccess.Read, FileShare.Read);
-                case FileAccess.ReadAndWrite:
-                    return new FileStream(Path, FileMode.Open, System.IO.FileAccess.ReadWrite, FileShare.None);
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(fileAccess));
-            }
-        });
+            new FileStream(Path, FileMode.Open, fileAccess == FileAccess.Read ? System.IO.FileAccess.Read : System.IO.FileAccess.ReadWrite));
 
-        public Task DeleteAsync() => Done.Run(() =>
-        {
-            if (!File.Exists(Path))
-                throw new FileNotFoundException("File does not exist: " + Path, Path);
-            File.Delete(Path);
-        });
+        public Task DeleteAsync() => Done.Run(() => File.Delete(Path));
 
         public Task MoveAsync(string newPath, NameCollisionOption collisionOption = NameCollisionOption.ReplaceExisting) => Done.Run(() =>
         {
-            if (newPath == null) throw new ArgumentNullException(nameof(newPath));
-            var target = System.IO.Path.GetFullPath(newPath);
-            if (!File.Exists(Path))
-                throw new FileNotFoundException("File does not exist: " + Path, Path);
-            if (string.Equals(target, Path, StringComparison.Ordinal))
-                return; // already there
-
-            switch (collisionOption)
-            {
-                case NameCollisionOption.ReplaceExisting:
-                    if (File.Exists(target))
-                        File.Delete(target);
-                    File.Move(Path, target);
-                    break;
-                case NameCollisionOption.FailIfExists:
-                    if (Done.Taken(target))
-                        throw new IOException("File already exists: " + target);
-                    File.Move(Path, target);
-                    break;
-                case NameCollisionOption.GenerateUniqueName:
-                    target = null;
-                    foreach (var candidate in Done.Candidates(System.IO.Path.GetFullPath(newPath)))
-                    {
-                        if (Done.Taken(candidate))
-                            continue;
-                        try
-                        {
-                            File.Move(Path, candidate);
-                            target = candidate;
-                            break;
-                        }
-                        catch (IOException) when (Done.Taken(candidate) && File.Exists(Path))
-                        {
-                            // Someone else took the name just now: try the next one.
-                        }
-                    }
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(collisionOption));
-            }
-            Path = target;
+            if (collisionOption != NameCollisionOption.ReplaceExisting)
+                throw new NotSupportedException(collisionOption.ToString());
+            if (File.Exists(newPath))
+                File.Delete(newPath);
+            File.Move(Path, newPath);
+            Path = newPath;
         });
     }
 }

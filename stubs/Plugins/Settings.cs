@@ -66,57 +66,23 @@ namespace Plugin.Settings
 
         static bool TryGet(string key, out string value)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
             lock (gate)
-            {
-                value = null;
-                return Read(FilePath).TryGetValue(key, out value) && value != null;
-            }
+                return Read(FilePath).TryGetValue(key, out value);
         }
 
-        // A null string removes the key, so the next get answers its default.
         static bool Set(string key, string value)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
             lock (gate)
             {
-                var path = FilePath;
-                var values = Read(path);
-                if (value == null)
-                    values.Remove(key);
-                else
-                    values[key] = value;
-                Write(path, values);
+                var values = Read(FilePath);
+                values[key] = value;
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
                 return true;
             }
         }
 
-        static Dictionary<string, string> Read(string path)
-        {
-            if (!File.Exists(path))
-                return new Dictionary<string, string>();
-            var json = File.ReadAllText(path);
-            return JsonConvert.DeserializeObject<Dictionary<string, string>>(json)
-                   ?? new Dictionary<string, string>();
-        }
-
-        // Written to a temporary file and renamed over the old one, so a reader never sees half a file.
-        static void Write(string path, Dictionary<string, string> values)
-        {
-            var temp = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
-            File.WriteAllText(temp, JsonConvert.SerializeObject(values, Formatting.Indented));
-            try
-            {
-                if (File.Exists(path))
-                    File.Replace(temp, path, null);
-                else
-                    File.Move(temp, path);
-            }
-            finally
-            {
-                if (File.Exists(temp))
-                    File.Delete(temp);
-            }
-        }
+        static Dictionary<string, string> Read(string path) => File.Exists(path)
+            ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
+            : new Dictionary<string, string>();
     }
 }
