@@ -74,9 +74,10 @@ namespace Plugin.Settings
         {
             lock (gate)
             {
-                var values = Read(FilePath);
+                var path = FilePath;
+                var values = Read(path);
                 values[key] = value;
-                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
+                File.WriteAllText(path, JsonConvert.SerializeObject(values, Formatting.Indented));
                 return true;
             }
         }

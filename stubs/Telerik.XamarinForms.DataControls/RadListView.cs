@@ -30,8 +30,6 @@ namespace Telerik.XamarinForms.DataControls
         public event EventHandler<ItemSwipeStartingEventArgs> ItemSwipeStarting;
         public event EventHandler<ItemSwipeCompletedEventArgs> ItemSwipeCompleted;
 
-        public bool IsSwiping { get; private set; }
-
         public IList<object> Items => ItemsSource?.Cast<object>().ToList() ?? new List<object>();
 
         /// <summary>The row view of an item, built from ItemTemplate and bound to the item.</summary>
@@ -46,14 +44,13 @@ namespace Telerik.XamarinForms.DataControls
         {
             if (!IsItemSwipeEnabled)
                 return;
-            IsSwiping = true;
             ItemSwipeStarting?.Invoke(this, new ItemSwipeStartingEventArgs { Item = item });
             ItemSwipeCompleted?.Invoke(this, new ItemSwipeCompletedEventArgs { Item = item, Offset = offset });
         }
 
+        /// <summary>Puts a swiped row back; rows here are drawn anew each time, so nothing stays swiped.</summary>
         public void EndItemSwipe()
         {
-            IsSwiping = false;
         }
 
         public void Reorder(int from, int to)
