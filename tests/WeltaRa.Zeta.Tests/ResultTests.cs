@@ -24,12 +24,13 @@ namespace WeltaRa.Zeta.Tests
             return new FileItem { Input = new[] { input }, Output = new Models.FileInfo { FileName = name, FilePath = path, FileSize = 4, Extension = ".pdf" }, FileStatus = status };
         }
 
-        /// <summary>Saves the results, starts the app and opens the Result tab.</summary>
+        /// <summary>Starts the app, saves the results and opens the Result tab, which loads them.</summary>
         static Phone ShowResults(params FileItem[] items)
         {
-            Settings.FileList = JsonConvert.SerializeObject(items.ToList());
             var phone = new Phone();
+            Settings.FileList = JsonConvert.SerializeObject(items.ToList());
             Tap(phone, "Result");
+            WaitUntil(phone, () => Results(phone).ResultItems.Count == items.Length);
             return phone;
         }
 
