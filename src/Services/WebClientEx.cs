@@ -67,7 +67,7 @@ namespace WeltaRa.Zeta.Services
                         {
                             data.Write(buffer, 0, read);
                             if (total <= 0) continue;
-                            var args = new DownloadProgressChangedEventArgs { Percentage = data.Length * 100.0 / total, DataArray = data.ToArray() };
+                            var args = new DownloadProgressChangedEventArgs { Percentage = data.Length * 100.0 / total };
                             Device.BeginInvokeOnMainThread(() => DownloadProgressChanged?.Invoke(this, args));
                         }
                     }
