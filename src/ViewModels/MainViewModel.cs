@@ -107,15 +107,15 @@ namespace WeltaRa.Zeta.ViewModels
         {
             IsBusy = true;
 
-            // ReplaceRange runs on a worker thread here, so collection-changed events are raised
-            // off the UI thread.
+            // The list is read on a worker thread; ReplaceRange goes back to the UI thread, where
+            // the bound list view takes its collection-changed events.
             await Task.Run(() =>
             {
                 // A null or empty FileList deserializes to null, which is then passed to
                 // ReplaceRange.
                 var fileItems = JsonConvert.DeserializeObject<List<FileItem>>(Settings.FileList);
 
-                ResultItems.ReplaceRange(fileItems);
+                Device.BeginInvokeOnMainThread(() => ResultItems.ReplaceRange(fileItems));
             });
 
             IsBusy = false;

@@ -24,13 +24,16 @@ namespace WeltaRa.Zeta.Tests
             return new FileItem { Input = new[] { input }, Output = new Models.FileInfo { FileName = name, FilePath = path, FileSize = 4, Extension = ".pdf" }, FileStatus = status };
         }
 
-        /// <summary>Starts the app, saves the results and opens the Result tab, which loads them.</summary>
+        /// <summary>Starts the app, saves the results and opens the Result tab, which loads them on the UI thread.</summary>
         static Phone ShowResults(params FileItem[] items)
         {
             var phone = new Phone();
+            var offTheUiThread = false;
+            Results(phone).ResultItems.CollectionChanged += (s, e) => offTheUiThread |= !phone.Loop.OnLoop;
             Settings.FileList = JsonConvert.SerializeObject(items.ToList());
             Tap(phone, "Result");
             WaitUntil(phone, () => Results(phone).ResultItems.Count == items.Length);
+            Assert.False(offTheUiThread);
             return phone;
         }
 
