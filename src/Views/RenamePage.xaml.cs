@@ -46,6 +46,14 @@ namespace WeltaRa.Zeta.Views
             // and the popup stays open.
             if (txtRename.Text.Length <= 0) return;
 
+            // A path separator or another character no file name takes would move the file out of
+            // its folder or fail the move.
+            if (txtRename.Text.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+            {
+                "Invalid filename.".ToToast(ToastNotificationType.Info);
+                return;
+            }
+
             var dir = Path.GetDirectoryName(FileItem.Output.FilePath);
             var newFilePath = Path.Combine(dir, txtRename.Text + FileItem.Output.Extension);
 

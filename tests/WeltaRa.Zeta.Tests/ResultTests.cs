@@ -76,7 +76,7 @@ namespace WeltaRa.Zeta.Tests
         }
 
         [Fact]
-        public void RenameRefusesEmptyTakenAndMissingNamesAndMovesTheFile()
+        public void RenameRefusesEmptyInvalidTakenAndMissingNamesAndMovesTheFile()
         {
             var item = Saved("Merged File.pdf", FileStatus.Done);
             Saved("Taken.pdf", FileStatus.Done);
@@ -92,6 +92,11 @@ namespace WeltaRa.Zeta.Tests
             phone.Do($"type {NumberOf(phone, "entry")} Taken");
             Tap(phone, "OK");
             Assert.Contains("toast: INFO: Filename already exists.", Printed());
+
+            phone.Do($"type {NumberOf(phone, "entry")} Sub/Renamed");
+            Tap(phone, "OK");
+            Assert.Contains("toast: INFO: Invalid filename.", Printed());
+            Assert.True(File.Exists(item.Output.FilePath));
 
             File.Move(item.Output.FilePath, item.Output.FilePath + ".away");
             phone.Do($"type {NumberOf(phone, "entry")} Renamed");
