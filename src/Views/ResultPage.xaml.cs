@@ -394,15 +394,15 @@ namespace WeltaRa.Zeta.Views
 			            {
 				            fileItem.FileStatus = FileStatus.UploadFailed;
 				            RefreshListView(element, fileItem);
+				            return;
 			            }
 			            else
 			            {
 				            lsUploadedFiles.Add(convertedFileName);
 			            }
 
-                        // A failed intermediate file still continues with the next index, so later
-                        // uploads and even the merge can run after the item was already marked
-                        // UploadFailed and moved into the saved list.
+                        // A failed intermediate file ends the item above; only accepted files go on
+                        // to the next index.
                         await UploadFile(element, fileItem, index + 1, lsUploadedFiles);
 		            }
 	            };

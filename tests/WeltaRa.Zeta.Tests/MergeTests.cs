@@ -85,6 +85,21 @@ namespace WeltaRa.Zeta.Tests
         }
 
         [Fact]
+        public void AFileRefusedBeforeTheLastEndsTheItemWithoutAMerge()
+        {
+            var phone = new Phone();
+            var notPdf = Path.Combine(DataFolder, "broken.pdf");
+            File.WriteAllText(notPdf, "not a PDF");
+
+            var failed = Merge(phone, notPdf, Pdf("a.pdf", 300));
+            phone.Loop.RunFor(TimeSpan.FromSeconds(2));
+
+            Assert.Equal(FileStatus.UploadFailed, failed.FileStatus);
+            Assert.Empty(File.ReadAllBytes(failed.Output.FilePath));
+            Assert.Empty(PopupNavigation.PopupStack);
+        }
+
+        [Fact]
         public void ARefusedUploadFailsAndRetryMergesTheSameInputsIntoTheSameFile()
         {
             var phone = new Phone();
