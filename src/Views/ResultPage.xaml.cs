@@ -82,6 +82,7 @@ namespace WeltaRa.Zeta.Views
 		    }
 		    catch (Exception exception)
 		    {
+		        await DisplayAlert("Error", exception.Message, "OK");
 		    }
         }
 

@@ -67,8 +67,9 @@ namespace WeltaRa.Zeta.Views
 
                 await PerformAddButton();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
