@@ -20,11 +20,11 @@ namespace WeltaRa.Zeta
         {
             // Get returns null where no platform implementation is registered, so the ad is loaded
             // only when one exists.
-            var device = DependencyService.Get<IAdMobInterstitial>();
-            if (device != null)
+            var interstitial = DependencyService.Get<IAdMobInterstitial>();
+            if (interstitial != null)
             {
-                device.AdUnitId = AdmobId.AdsInterstitial;
-                device.Load();
+                interstitial.AdUnitId = AdmobId.AdsInterstitial;
+                interstitial.Load();
             }
             // Counted once per start, after the ad request; the stored value persists between
             // launches.
@@ -35,14 +35,14 @@ namespace WeltaRa.Zeta
         {
             // Application.Current is set by the time the constructor calls this, so MainPage is
             // replaced on the running app.
-            var page = Application.Current;
+            var app = Application.Current;
 
             var mainPage = new MasterDetailPage
             {
                 Master = new MasterPage(),
                 Detail = new NavigationPage(new StartPage()) { BindingContext = new MainViewModel() }
             };
-            page.MainPage = mainPage;
+            app.MainPage = mainPage;
         }
     }
 }
