@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -33,8 +32,6 @@ namespace WeltaRa.Zeta.Data
 
         private async Task<T> GetApiResult<T>(Uri uri)
         {
-            var sw = Stopwatch.StartNew();
-
             var result = default(T);
 
             try
@@ -43,13 +40,8 @@ namespace WeltaRa.Zeta.Data
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var tmsg = sw.ElapsedMilliseconds;
-                    sw.Restart();
                     var resString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var tread = sw.ElapsedMilliseconds;
-                    sw.Restart();
                     result = JsonConvert.DeserializeObject<T>(resString);
-                    var tdes = sw.ElapsedMilliseconds;
                 }
             }
             catch (Exception ex)
