@@ -352,7 +352,7 @@ namespace WeltaRa.Zeta.Views
                     // Overall progress is weighted by byte size, not file count. With inputs of
                     // 100 and 300 bytes and the second at 50%, progress is 100 + 150 = 250 of 400,
                     // shown as 62%.
-                    var progress = (long)fileItem.Input[index].FileSize * percent / 100;
+                    var progress = fileItem.Input[index].FileSize * percent / 100;
                     for (var i = 0; i < index; i++)
                     {
                         progress += fileItem.Input[i].FileSize;
@@ -360,9 +360,9 @@ namespace WeltaRa.Zeta.Views
 
                     // A total input size of zero makes this division throw, and the catch below
                     // marks the item UploadFailed.
-                    var progress2 = Convert.ToInt32((long)progress * 100 / fileItem.Input.Sum(p => p.FileSize));
-                    lblProgress.Text = $"Uploading: {Math.Min(progress2, 100)}%";
-                    progressBar.Progress = (float)Math.Min(progress2, 100) / 100;
+                    var totalPercent = Convert.ToInt32(progress * 100 / fileItem.Input.Sum(p => p.FileSize));
+                    lblProgress.Text = $"Uploading: {Math.Min(totalPercent, 100)}%";
+                    progressBar.Progress = (float)Math.Min(totalPercent, 100) / 100;
                 };
 
 	            webClient.UploadFileCompleted += async (sender, args) =>
