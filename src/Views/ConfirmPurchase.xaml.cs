@@ -106,8 +106,7 @@ namespace WeltaRa.Zeta.Views
 
         async Task StartConvertFile()
         {
-            // Receivers listen for this exact "Purchased" key, so the text must match theirs.
-            MessagingService.Current.SendMessage("Purchased");
+            MessagingService.Current.SendMessage(Constants.MessageKeys.Purchased);
             await PopupNavigation.PopAsync(true);
         }
 	} 

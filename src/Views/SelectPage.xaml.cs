@@ -35,9 +35,9 @@ namespace WeltaRa.Zeta.Views
 
             // Drop any earlier handler first, so a new page instance does not stack subscriptions
             // and one purchase opens the picker only once.
-            MessagingService.Current.Unsubscribe("Purchased");
+            MessagingService.Current.Unsubscribe(Constants.MessageKeys.Purchased);
 
-            MessagingService.Current.Subscribe("Purchased", async service =>
+            MessagingService.Current.Subscribe(Constants.MessageKeys.Purchased, async service =>
             {
                 await PerformAddButton();
             });
